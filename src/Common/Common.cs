@@ -73,12 +73,13 @@ namespace Tutorial.Common
 
             if (dDeg == 90.0)
             {
-                pn.X = y;
-                pn.Y = x;
+                pn.X = 0.0 - y;
+                pn.Y = 0.0 - x;
             }
             else if ((dDeg == 180.0) || (dDeg == -180.0))
             {
                 pn.X = 0.0 - x;
+                pn.Y = y;
             }
             else if ((dDeg == 270.0) || (dDeg == -90.0))
             {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using Newtonsoft.Json;
+using Tutorial.WindowsWpf;
 
 namespace Tutorial.Tutorial
 {
@@ -165,9 +166,8 @@ namespace Tutorial.Tutorial
         protected static void ParseParamFlag(string strParam)
         {
 
-            // The key letter below is compared as-is, so only upper-case keys such as "-C" are
-            // recognised.
-            strParam.ToUpper();
+            // The key letter is compared upper-cased, so "-c" and "-C" are the same key.
+            strParam = strParam.ToUpper();
 
             // 3文字目以降取得
             string strVal = null;

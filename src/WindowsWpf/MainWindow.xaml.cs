@@ -29,6 +29,15 @@ namespace Tutorial.WindowsWpf
         /// </summary>
         public static TaskList taskList;
 
+        /// <summary>
+        /// タスクの状態
+        /// </summary>
+        public enum TASKSTATUS
+        {
+            NOTRUN,
+            DOING
+        }
+
         //http://msdn.microsoft.com/ja-jp/library/dd375731.aspx 
         private const int WM_DESTROY = 0x0002;
         private const int WM_GETTEXT = 0x000D;
@@ -279,11 +288,11 @@ namespace Tutorial.WindowsWpf
                 string strErrorMessage;
                 switch (nTarget)
                 {
-                    case (int)TutorialTargetGroup.TutorialTargetMadori:
-                        strErrorMessage = Resources.StringTargetMadori;
+                    case (int)Targets.Madori:
+                        strErrorMessage = Properties.Resources.StringTargetMadori;
                         break;
-                    case (int)TutorialTargetGroup.TutorialTarget3D:
-                        strErrorMessage = Resources.StringTarget3D;
+                    case (int)Targets.ThreeD:
+                        strErrorMessage = Properties.Resources.StringTarget3D;
                         break;
                     default:
                         return false;
@@ -333,7 +342,7 @@ namespace Tutorial.WindowsWpf
 
             switch (nMessage)
             {
-                case MessageParam.TutorialCopyMessage_CMD_ShowDialog:
+                case (int)Command.DialogShow:
                 {
                     TutorialWindow1.TutorialDialogParam td = default(TutorialWindow1.TutorialDialogParam);
                     IntPtr ptr = ct;
@@ -379,40 +388,36 @@ namespace Tutorial.WindowsWpf
                     ShowTutorialDialog(hwnd, td);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_HideDialog:
+                case (int)Command.DialogHide:
                 {
                     HideTutorialDialog();
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_HideDialogWithCallback:
-                {
-                }
-                break;
-                case MessageParam.TutorialCopyMessage_CMD_ShowRect:
+                case (int)Command.RectShow:
                 {
                     TutorialWindow1.TutorialRectParam tr = (TutorialWindow1.TutorialRectParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialRectParam));
                     ShowTutorialRect(hwnd, tr);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_HideRect:
+                case (int)Command.RectHide:
                 {
                     TutorialWindow1.TutorialCommonParam trh = (TutorialWindow1.TutorialCommonParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialCommonParam));
                     HideTutorialRect(trh);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_ShowArrow:
+                case (int)Command.ArrowShow:
                 {
                     TutorialWindow1.TutorialArrowParam ta = (TutorialWindow1.TutorialArrowParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialArrowParam));
                     ShowTutorialArrow(hwnd, ta);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_HideArrow:
+                case (int)Command.ArrowHide:
                 {
                     TutorialWindow1.TutorialCommonParam tah = (TutorialWindow1.TutorialCommonParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialCommonParam));
                     HideTutorialArrow(tah);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_ShowWpf:
+                case (int)Command.WpfShow:
                 {
                     TutorialWindow1.TutorialWpfParam tw = default(TutorialWindow1.TutorialWpfParam);
                     IntPtr ptr = ct;
@@ -444,13 +449,13 @@ namespace Tutorial.WindowsWpf
                     ShowTutorialWpf(hwnd, tw);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_HideWpf:
+                case (int)Command.WpfHide:
                 {
                     TutorialWindow1.TutorialCommonParam twh = (TutorialWindow1.TutorialCommonParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialCommonParam));
                     HideTutorialWpf(twh);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_ShowImage:
+                case (int)Command.ImageShow:
                 {
                     TutorialWindow1.TutorialImageParam tw = default(TutorialWindow1.TutorialImageParam);
                     IntPtr ptr = ct;
@@ -484,14 +489,14 @@ namespace Tutorial.WindowsWpf
                     ShowTutorialImage(hwnd, tw);
                 }
                 break;
-                case MessageParam.TutorialCopyMessage_CMD_HideImage:
+                case (int)Command.ImageHide:
                 {
                     TutorialWindow1.TutorialCommonParam twh = (TutorialWindow1.TutorialCommonParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialCommonParam));
                     HideTutorialImage(twh);
                 }
                 break;
 
-                case MessageParam.TutorialCopyMessage_ScriptFinished:
+                case (int)Command.Finished:
                 {
                     List<Item> item = MainWindow.taskList.itemList;
                     int ret = 0;

@@ -381,11 +381,10 @@ namespace Tutorial.WindowsWpf
             }
             pathGeometry.Figures.Add(pathFigure);
             tutorialArrow.arrow.Data = pathGeometry;
-            // dMinX and dMinY are already divided by scale, so dividing again shifts
-            // Canvas.Left/Top; the path data also keeps absolute coordinates, so the offset adds
-            // to it rather than replacing it.
-            tutorialArrow.SetValue(Canvas.LeftProperty, dMinX / ta.dScaleX);
-            tutorialArrow.SetValue(Canvas.TopProperty, dMinY / ta.dScaleY);
+            // dMinX and dMinY are already in canvas units; the path is drawn from its own bounds
+            // (Stretch="Fill"), so the control's offset puts the arrow where its points say.
+            tutorialArrow.SetValue(Canvas.LeftProperty, dMinX);
+            tutorialArrow.SetValue(Canvas.TopProperty, dMinY);
             if (addChild)
             {
                 canvas.Children.Add(tutorialArrow);
@@ -429,10 +428,11 @@ namespace Tutorial.WindowsWpf
                 tutorialWpf.SetValue(Canvas.LeftProperty, tw.dLeft / tw.dScaleX);
                 tutorialWpf.SetValue(Canvas.TopProperty, tw.dTop / tw.dScaleY);
                 canvas.Children.Add(tutorialWpf);
-                // This walks the whole canvas, so links in panels added earlier get the handler
-                // once more on each call and can open the browser several times per click.
+                // This walks the whole canvas, so the handler is removed before it is added to keep
+                // one per link, also in panels added earlier.
                 foreach (Hyperlink hlink in FindChildren<Hyperlink>(canvas, true))
                 {
+                    hlink.RequestNavigate -= HyperlinkRequestNavigate;
                     hlink.RequestNavigate += HyperlinkRequestNavigate;
                 }
             }
@@ -503,7 +503,7 @@ namespace Tutorial.WindowsWpf
         {
             // Navigation is handed to the shell so the link opens in the default browser; marking
             // it handled keeps WPF from navigating inside the window.
-            Process.Start(e.Uri.AbsoluteUri);
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 
