@@ -200,6 +200,7 @@ namespace Tutorial.WindowsWpf
             tutorialRect.Height = tr.dHeight / tr.dScaleY;
             tutorialRect.rect.Width = tr.dWidth / tr.dScaleX;
             tutorialRect.rect.Height = tr.dHeight / tr.dScaleY;
+            tutorialRect.Visibility = Visibility.Visible;
             if (addChild)
             {
                 canvas.Children.Add(tutorialRect);
@@ -385,6 +386,7 @@ namespace Tutorial.WindowsWpf
             // (Stretch="Fill"), so the control's offset puts the arrow where its points say.
             tutorialArrow.SetValue(Canvas.LeftProperty, dMinX);
             tutorialArrow.SetValue(Canvas.TopProperty, dMinY);
+            tutorialArrow.Visibility = Visibility.Visible;
             if (addChild)
             {
                 canvas.Children.Add(tutorialArrow);
