@@ -438,8 +438,9 @@ namespace Tutorial.Tutorial
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message + "\nCore.SetDataToIsolatedFile 3");
                     }
                 }
             }

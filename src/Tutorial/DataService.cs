@@ -81,6 +81,7 @@ namespace Tutorial.Tutorial
                                         int read = stream.Read(readData, offset, (int)contentLength - offset);
                                         if (read <= 0)
                                         {
+                                            readData = null;
                                             break;
                                         }
                                         offset += read;
@@ -90,6 +91,18 @@ namespace Tutorial.Tutorial
                                 {
                                     readData = null;
                                 }
+                            }
+                        }
+                    }
+                    else if (contentLength < 0)
+                    {
+                        // 長さの無い応答（chunked など）は最後まで読む
+                        using (Stream stream = response.GetResponseStream())
+                        {
+                            using (MemoryStream memoryStream = new MemoryStream())
+                            {
+                                stream.CopyTo(memoryStream);
+                                readData = memoryStream.ToArray();
                             }
                         }
                     }

@@ -419,12 +419,12 @@ namespace Tutorial.WindowsWpf
                 // Any panel with the same id is removed first, so calling again with one id
                 // replaces the panel rather than stacking copies.
                 RemoveChildrenWpf(tw.uID);
-                FileStream fs = File.Open(tw.strFilePath, FileMode.Open);
+                using FileStream fs = File.Open(tw.strFilePath, FileMode.Open);
                 // The cast requires the file's root to be a FrameworkElement; any other root, a
-                // missing file or a bad parse lands in the empty catch and nothing is added.
+                // missing file or a bad parse lands in the catch, which shows the error, and
+                // nothing is added.
                 FrameworkElement tutorialWpf = (FrameworkElement)XamlReader.Load(fs);
-                // If Load throws, this Close is skipped and the stream stays open until it is
-                // finalized.
+                // If Load throws, the using declaration still closes the stream.
                 fs.Close();
                 tutorialWpf.Name = "TutorialWpf" + tw.uID.ToString();
                 tutorialWpf.SetValue(Canvas.LeftProperty, tw.dLeft / tw.dScaleX);
@@ -438,8 +438,9 @@ namespace Tutorial.WindowsWpf
                     hlink.RequestNavigate += HyperlinkRequestNavigate;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + "\nTutorialWindow1.AddWpf");
             }
         }
 
@@ -473,7 +474,7 @@ namespace Tutorial.WindowsWpf
                 var bitmap = new BitmapImage();
                 bitmap.BeginInit();
                 // RelativeOrAbsolute lets a plain file path or a relative uri through; EndInit
-                // loads the bitmap, and a failure there leaves no image added.
+                // loads the bitmap, and a failure there shows the error and leaves no image added.
                 bitmap.UriSource = new Uri(tw.strFilePath, UriKind.RelativeOrAbsolute);
                 bitmap.EndInit();
 
@@ -487,8 +488,9 @@ namespace Tutorial.WindowsWpf
 
                 canvas.Children.Add(im);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message + "\nTutorialWindow1.AddImage");
             }
         }
 

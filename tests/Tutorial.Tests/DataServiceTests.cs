@@ -47,16 +47,23 @@ namespace Tutorial.Tests
                 byte[] bData = context.Request.Url.AbsolutePath switch
                 {
                     "/TaskList.json" => System.Text.Encoding.UTF8.GetBytes("[{\"ID\":\"a\",\"Target\":2}]"),
-                    "/a.zip" => bBinary,
+                    "/a.zip" or "/chunked.zip" => bBinary,
                     _ => null,
                 };
                 if (bData == null)
                 {
                     context.Response.StatusCode = 404;
                 }
+                else if (context.Request.Url.AbsolutePath == "/chunked.zip")
+                {
+                    context.Response.SendChunked = true;
+                }
                 else
                 {
                     context.Response.ContentLength64 = bData.Length;
+                }
+                if (bData != null)
+                {
                     await context.Response.OutputStream.WriteAsync(bData);
                 }
                 context.Response.Close();
@@ -76,6 +83,7 @@ namespace Tutorial.Tests
         public async Task GetBinaryFromServiceReturnsWholeBytes()
         {
             Assert.Equal(bBinary, await DataService.GetBinaryFromServiceAsync(strBaseUrl + "a.zip"));
+            Assert.Equal(bBinary, await DataService.GetBinaryFromServiceAsync(strBaseUrl + "chunked.zip"));
         }
 
         [Fact]
