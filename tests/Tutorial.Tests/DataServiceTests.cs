@@ -54,16 +54,16 @@ namespace Tutorial.Tests
                 {
                     context.Response.StatusCode = 404;
                 }
-                else if (context.Request.Url.AbsolutePath == "/chunked.zip")
-                {
-                    context.Response.SendChunked = true;
-                }
                 else
                 {
-                    context.Response.ContentLength64 = bData.Length;
-                }
-                if (bData != null)
-                {
+                    if (context.Request.Url.AbsolutePath == "/chunked.zip")
+                    {
+                        context.Response.SendChunked = true;
+                    }
+                    else
+                    {
+                        context.Response.ContentLength64 = bData.Length;
+                    }
                     await context.Response.OutputStream.WriteAsync(bData);
                 }
                 context.Response.Close();
