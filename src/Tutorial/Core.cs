@@ -274,7 +274,7 @@ namespace Tutorial.Tutorial
                 await Task.WhenAll(tsk1, tsk2);
 
                 // タスク一覧作成
-                itemList = Item.MargeItemStatus(jsonDataLocal, jsonStatus);
+                itemList = Item.MergeItemStatus(jsonDataLocal, jsonStatus);
             }
             catch (Exception ex)
             {
@@ -311,10 +311,10 @@ namespace Tutorial.Tutorial
                 await Task.WhenAll(tsk1, tsk2);
 
                 // タスク一覧作成
-                List<Item> itemList2 = Item.MargeItemStatus(jsonDataWeb, jsonStatus);
+                List<Item> itemList2 = Item.MergeItemStatus(jsonDataWeb, jsonStatus);
                 // The web list is merged into the local list passed in. A failed web fetch
                 // therefore never loses the local entries.
-                itemListNew = Item.MargeItemList(itemList, itemList2);
+                itemListNew = Item.MergeItemList(itemList, itemList2);
             }
             catch (Exception ex)
             {
@@ -462,10 +462,10 @@ namespace Tutorial.Tutorial
             // Loads the current statuses first, so that the other items' progress is kept when
             // only this item changes.
             dynamic itemjson = await GetDataFromIsolatedFile();
-            List<ItemStatus> statsuList = ItemStatus.ParseJson(itemjson);
+            List<ItemStatus> statusList = ItemStatus.ParseJson(itemjson);
             // Merges this item into the loaded list before the file is truncated below. This order
             // matters: reading after the truncate would lose the data.
-            ItemStatus.Marge(ref statsuList, item);
+            ItemStatus.Merge(ref statusList, item);
             try
             {
                 using (var isoStore = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Domain | IsolatedStorageScope.Assembly, null, null))
@@ -478,7 +478,7 @@ namespace Tutorial.Tutorial
                             {
                                 using (var writer = new StreamWriter(isoStream))
                                 {
-                                    string strJson = JsonConvert.SerializeObject(statsuList);
+                                    string strJson = JsonConvert.SerializeObject(statusList);
                                     try
                                     {
                                         await writer.WriteAsync(strJson);

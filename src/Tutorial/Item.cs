@@ -76,7 +76,7 @@ namespace Tutorial.Tutorial
         /// </summary>
         /// <param name="jsonList">タスク一覧の配列、なしは null</param>
         /// <param name="jsonStatus">ステータスの配列、なしは null</param>
-        public static List<Item> MargeItemStatus(dynamic jsonList, dynamic jsonStatus)
+        public static List<Item> MergeItemStatus(dynamic jsonList, dynamic jsonStatus)
         {
             List<Item> itemList = new List<Item>();
             if (jsonList == null)
@@ -111,7 +111,7 @@ namespace Tutorial.Tutorial
         /// </summary>
         /// <param name="itemList">ローカルの一覧</param>
         /// <param name="itemList2">Web の一覧</param>
-        public static List<Item> MargeItemList(List<Item> itemList, List<Item> itemList2)
+        public static List<Item> MergeItemList(List<Item> itemList, List<Item> itemList2)
         {
             if (itemList == null)
             {

@@ -142,7 +142,7 @@ namespace Tutorial.Tutorial
         /// Updates the first record whose ID matches, or appends a new one; the list is changed in
         /// place, so ref is not needed for that.
         /// </summary>
-        public static void Marge(ref List<ItemStatus> itemList, Item item)
+        public static void Merge(ref List<ItemStatus> itemList, Item item)
         {
             if (itemList == null)
             {

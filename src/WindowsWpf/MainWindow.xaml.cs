@@ -182,7 +182,7 @@ namespace Tutorial.WindowsWpf
         {
             if (wTutorial != null)
             {
-                wTutorial.HideTurorialDialog();
+                wTutorial.HideTutorialDialog();
             }
         }
 

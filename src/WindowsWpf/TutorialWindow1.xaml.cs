@@ -716,7 +716,7 @@ namespace Tutorial.WindowsWpf
         /// Every dialog on the canvas is hidden, not only the first; they stay in the tree, so
         /// AddDialog can reuse one and show it again.
         /// </summary>
-        public void HideTurorialDialog()
+        public void HideTutorialDialog()
         {
             int numCount = canvas.Children.Count;
             for (int i = 0; i < numCount; i++)

@@ -29,13 +29,13 @@ namespace Tutorial.Tests
         }
 
         [Fact]
-        public void MargeUpdatesByIDAndAppendsNewID()
+        public void MergeUpdatesByIDAndAppendsNewID()
         {
             List<ItemStatus> statusList = ItemStatus.ParseJson(JsonConvert.DeserializeObject(
                 "[{\"ID\":\"a\",\"NowStep\":1},{\"ID\":\"b\",\"NowStep\":1}]"));
 
-            ItemStatus.Marge(ref statusList, new Item { ID = "b", NowStep = 5, Done = true });
-            ItemStatus.Marge(ref statusList, new Item { ID = "c", Status = 1 });
+            ItemStatus.Merge(ref statusList, new Item { ID = "b", NowStep = 5, Done = true });
+            ItemStatus.Merge(ref statusList, new Item { ID = "c", Status = 1 });
 
             Assert.Equal("[{\"ID\":\"a\",\"NowStep\":1,\"Status\":0,\"Done\":false,\"IsExpand\":false},"
                 + "{\"ID\":\"b\",\"NowStep\":5,\"Status\":0,\"Done\":true,\"IsExpand\":false},"

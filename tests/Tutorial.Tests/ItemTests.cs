@@ -13,14 +13,14 @@ namespace Tutorial.Tests
         }
 
         [Fact]
-        public void MargeItemStatusAppliesStoredStatusByID()
+        public void MergeItemStatusAppliesStoredStatusByID()
         {
             dynamic jsonList = JsonConvert.DeserializeObject(
                 "[{\"ID\":\"a\",\"Title\":\"A\",\"Detail\":\"dA\",\"Target\":1},{\"ID\":\"b\",\"Title\":\"B\",\"Detail\":\"dB\",\"Target\":2}]");
             dynamic jsonStatus = JsonConvert.DeserializeObject(
                 "[{\"ID\":\"b\",\"NowStep\":3,\"Status\":1,\"Done\":true,\"IsExpand\":true}]");
 
-            List<Item> itemList = Item.MargeItemStatus(jsonList, jsonStatus);
+            List<Item> itemList = Item.MergeItemStatus(jsonList, jsonStatus);
 
             Assert.Equal(2, itemList.Count);
             Assert.Equal(new object[] { "a", "A", "dA", 1, 0, 0, false, false },
@@ -32,7 +32,7 @@ namespace Tutorial.Tests
         }
 
         [Fact]
-        public void MargeItemStatusReadsBackSavedListAndNull()
+        public void MergeItemStatusReadsBackSavedListAndNull()
         {
             List<Item> itemList = new List<Item> { NewItem("a", "A", 1), NewItem("b", "B", 2) };
             itemList[1].NowStep = 2;
@@ -40,20 +40,20 @@ namespace Tutorial.Tests
             string strList = JsonConvert.SerializeObject(itemList);
             string strStatus = JsonConvert.SerializeObject(ItemStatus.Convert(itemList));
 
-            List<Item> itemListRead = Item.MargeItemStatus(JsonConvert.DeserializeObject(strList), JsonConvert.DeserializeObject(strStatus));
+            List<Item> itemListRead = Item.MergeItemStatus(JsonConvert.DeserializeObject(strList), JsonConvert.DeserializeObject(strStatus));
 
             Assert.Equal(strList, JsonConvert.SerializeObject(itemListRead));
-            Assert.Empty(Item.MargeItemStatus(null, JsonConvert.DeserializeObject(strStatus)));
+            Assert.Empty(Item.MergeItemStatus(null, JsonConvert.DeserializeObject(strStatus)));
         }
 
         [Fact]
-        public void MargeItemListUpdatesAppendsAndKeepsLocal()
+        public void MergeItemListUpdatesAppendsAndKeepsLocal()
         {
             List<Item> itemListLocal = new List<Item> { NewItem("a", "A", 1), NewItem("c", "C", 1) };
             itemListLocal[0].Done = true;
             List<Item> itemListWeb = new List<Item> { NewItem("a", "A2", 2), NewItem("b", "B", 1) };
 
-            List<Item> itemList = Item.MargeItemList(itemListLocal, itemListWeb);
+            List<Item> itemList = Item.MergeItemList(itemListLocal, itemListWeb);
 
             Assert.Equal(new[] { "a", "c", "b" }, itemList.ConvertAll(it => it.ID));
             Assert.Equal("A2", itemList[0].Title);
@@ -63,15 +63,15 @@ namespace Tutorial.Tests
         }
 
         [Fact]
-        public void MargeItemListWithoutWebListKeepsLocal()
+        public void MergeItemListWithoutWebListKeepsLocal()
         {
             List<Item> itemListLocal = new List<Item> { NewItem("a", "A", 1) };
             List<Item> itemListWeb = new List<Item> { NewItem("b", "B", 1) };
 
-            Assert.Same(itemListLocal, Item.MargeItemList(itemListLocal, null));
-            Assert.Same(itemListLocal, Item.MargeItemList(itemListLocal, new List<Item>()));
+            Assert.Same(itemListLocal, Item.MergeItemList(itemListLocal, null));
+            Assert.Same(itemListLocal, Item.MergeItemList(itemListLocal, new List<Item>()));
             Assert.Equal(new[] { "a" }, itemListLocal.ConvertAll(it => it.ID));
-            Assert.Same(itemListWeb, Item.MargeItemList(null, itemListWeb));
+            Assert.Same(itemListWeb, Item.MergeItemList(null, itemListWeb));
         }
     }
 }
