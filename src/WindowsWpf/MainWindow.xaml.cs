@@ -267,9 +267,9 @@ namespace Tutorial.WindowsWpf
             ShowTutorial(hWnd);
         }
 
-        private static void HideTutorialImage(TutorialWindow1.TutorialCommonParam twh)
+        private static void HideTutorialImage(TutorialWindow1.TutorialCommonParam tih)
         {
-            wTutorial.HideImage(twh);
+            wTutorial.HideImage(tih);
         }
 
         /// <summary>
@@ -457,25 +457,25 @@ namespace Tutorial.WindowsWpf
                 break;
                 case (int)Command.ImageShow:
                 {
-                    TutorialWindow1.TutorialImageParam tw = default(TutorialWindow1.TutorialImageParam);
+                    TutorialWindow1.TutorialImageParam ti = default(TutorialWindow1.TutorialImageParam);
                     IntPtr ptr = ct;
                     {
                         double[] _tmpList = new double[4];
                         Marshal.Copy(ptr, _tmpList, 0, 4);
-                        tw.dLeft = _tmpList[0];
-                        tw.dTop = _tmpList[1];
-                        tw.dWidth = _tmpList[2];
-                        tw.dHeight = _tmpList[3];
+                        ti.dLeft = _tmpList[0];
+                        ti.dTop = _tmpList[1];
+                        ti.dWidth = _tmpList[2];
+                        ti.dHeight = _tmpList[3];
                         _tmpList = null;
                         ptr += 4 * 8; // double型変数分進める
                     }
-                    tw.uID = (uint)Marshal.ReadInt32(ptr);
+                    ti.uID = (uint)Marshal.ReadInt32(ptr);
                     ptr += 4; // uint型変数分進める
                     {
                         double[] _tmpList = new double[2];
                         Marshal.Copy(ptr, _tmpList, 0, 2);
-                        tw.dScaleX = _tmpList[0];
-                        tw.dScaleY = _tmpList[1];
+                        ti.dScaleX = _tmpList[0];
+                        ti.dScaleY = _tmpList[1];
                         _tmpList = null;
                         ptr += 2 * 8; // double型変数分進める
                     }
@@ -483,29 +483,29 @@ namespace Tutorial.WindowsWpf
                     ptr += 4; // int型変数分進める
 
                     unsafe {
-                        tw.strFilePath = System.Text.Encoding.Unicode.GetString((byte*)ptr, messageLength - 1); // nullを含む分-1
+                        ti.strFilePath = System.Text.Encoding.Unicode.GetString((byte*)ptr, messageLength - 1); // nullを含む分-1
                         ptr += messageLength; // 文字列分進める
                     }
-                    ShowTutorialImage(hwnd, tw);
+                    ShowTutorialImage(hwnd, ti);
                 }
                 break;
                 case (int)Command.ImageHide:
                 {
-                    TutorialWindow1.TutorialCommonParam twh = (TutorialWindow1.TutorialCommonParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialCommonParam));
-                    HideTutorialImage(twh);
+                    TutorialWindow1.TutorialCommonParam tih = (TutorialWindow1.TutorialCommonParam)Marshal.PtrToStructure(ct, typeof(TutorialWindow1.TutorialCommonParam));
+                    HideTutorialImage(tih);
                 }
                 break;
 
                 case (int)Command.Finished:
                 {
-                    List<Item> item = MainWindow.taskList.itemList;
+                    List<Item> itemList = MainWindow.taskList.itemList;
                     int ret = 0;
                     {
                         ScriptFinished _scriptFinished = default(ScriptFinished);
                         _scriptFinished = (ScriptFinished)Marshal.PtrToStructure(ct, typeof(ScriptFinished));
                         ret = _scriptFinished.nRet;
                     }
-                    EndTutorial(ref item, ret);
+                    EndTutorial(ref itemList, ret);
                 }
                 break;
 

@@ -465,26 +465,26 @@ namespace Tutorial.WindowsWpf
             public double dScaleY;
         }
 
-        public void AddImage(TutorialImageParam tw)
+        public void AddImage(TutorialImageParam ti)
         {
             try
             {
                 // As with layout panels, an existing image with this id is replaced.
-                RemoveChildrenImage(tw.uID);
+                RemoveChildrenImage(ti.uID);
                 var bitmap = new BitmapImage();
                 bitmap.BeginInit();
                 // RelativeOrAbsolute lets a plain file path or a relative uri through; EndInit
                 // loads the bitmap, and a failure there shows the error and leaves no image added.
-                bitmap.UriSource = new Uri(tw.strFilePath, UriKind.RelativeOrAbsolute);
+                bitmap.UriSource = new Uri(ti.strFilePath, UriKind.RelativeOrAbsolute);
                 bitmap.EndInit();
 
                 Image im = new Image();
                 im.Source = bitmap;
-                im.Name = "TutorialImage" + tw.uID.ToString();
-                im.SetValue(Canvas.LeftProperty, tw.dLeft / tw.dScaleX);
-                im.SetValue(Canvas.TopProperty, tw.dTop / tw.dScaleY);
-                im.Width = tw.dWidth / tw.dScaleX;
-                im.Height = tw.dHeight / tw.dScaleY;
+                im.Name = "TutorialImage" + ti.uID.ToString();
+                im.SetValue(Canvas.LeftProperty, ti.dLeft / ti.dScaleX);
+                im.SetValue(Canvas.TopProperty, ti.dTop / ti.dScaleY);
+                im.Width = ti.dWidth / ti.dScaleX;
+                im.Height = ti.dHeight / ti.dScaleY;
 
                 canvas.Children.Add(im);
             }
@@ -494,9 +494,9 @@ namespace Tutorial.WindowsWpf
             }
         }
 
-        public void HideImage(TutorialCommonParam twh)
+        public void HideImage(TutorialCommonParam tih)
         {
-            FrameworkElement frameworkElement = FindChildrenImage(twh.uID);
+            FrameworkElement frameworkElement = FindChildrenImage(tih.uID);
             if (frameworkElement != null)
             {
                 frameworkElement.Visibility = Visibility.Hidden;
@@ -533,8 +533,8 @@ namespace Tutorial.WindowsWpf
                     // checked one level deep; inlines nested in a Span are not found.
                     if (child is TextBlock)
                     {
-                        InlineCollection I = ((TextBlock)child).Inlines;
-                        foreach (var inline in I)
+                        InlineCollection inlines = ((TextBlock)child).Inlines;
+                        foreach (var inline in inlines)
                         {
                             if (inline is T)
                                 yield return inline as T;
