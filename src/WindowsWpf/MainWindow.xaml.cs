@@ -283,7 +283,7 @@ namespace Tutorial.WindowsWpf
             // target探し
             IntPtr hWndTarget = GetHwnd(nTarget);
 
-            if (hWndTarget == IntPtr.Zero || (nTarget == 1) && WinApi.NativeMethods.IsWindowVisible(hWndTarget) == 0)
+            if (hWndTarget == IntPtr.Zero || (nTarget == (int)Targets.Madori) && WinApi.NativeMethods.IsWindowVisible(hWndTarget) == 0)
             {
                 string strErrorMessage;
                 switch (nTarget)
@@ -302,7 +302,7 @@ namespace Tutorial.WindowsWpf
             }
 
             WinApi.COPYDATASTRUCT lParam = default(WinApi.COPYDATASTRUCT);
-            lParam.SetDwData((IntPtr)20000); // スクリプト開始
+            lParam.SetDwData((IntPtr)Command.Start); // スクリプト開始
             IntPtr hGlobal = Marshal.StringToHGlobalUni(strScriptFileFullPath);
             lParam.SetLpData(hGlobal);
             lParam.SetCbData((uint)((strScriptFileFullPath.Length + 1) * 2));
@@ -322,7 +322,7 @@ namespace Tutorial.WindowsWpf
             }
 
             WinApi.COPYDATASTRUCT lParam = default(WinApi.COPYDATASTRUCT);
-            lParam.SetDwData((IntPtr)20001); // スクリプト停止
+            lParam.SetDwData((IntPtr)Command.Stop); // スクリプト停止
             lParam.SetLpData(IntPtr.Zero);
             lParam.SetCbData(0);
             WinApi.NativeMethods.SendMessage(hWndTarget, WM_COPYDATA, MainWindow.wih.Handle, ref lParam);
@@ -545,7 +545,7 @@ namespace Tutorial.WindowsWpf
 
             WinApi.COPYDATASTRUCT cp = default(WinApi.COPYDATASTRUCT);
 
-            cp.SetDwData((IntPtr)20004); // javascript control Message
+            cp.SetDwData((IntPtr)Command.CallFunc); // javascript control Message
             IntPtr hGlobal = Marshal.StringToHGlobalUni(strCommand);
             cp.SetLpData(hGlobal);
             cp.SetCbData((uint)((strCommand.Length + 1) * 2));
