@@ -88,9 +88,7 @@ namespace Tutorial.Common
             }
             else
             {
-                // The float literal is widened to double. For example, 30° gives a rad of about
-                // 0.5236.
-                double rad = dDeg * Math.PI / 180.0f;
+                double rad = dDeg * Math.PI / 180.0;
                 double cos = Math.Cos(rad);
                 double sin = Math.Sin(rad);
 

@@ -728,7 +728,6 @@ namespace Tutorial.Tutorial
                         {
                             MessageBox.Show(ex.Message + "\nPrepareScriptFileAsync 0");
                         }
-                        bdata = null;
                     }
                 }
 

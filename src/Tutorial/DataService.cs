@@ -112,7 +112,7 @@ namespace Tutorial.Tutorial
             {
             }
 
-            return (byte[])readData;
+            return readData;
         }
     }
 }

@@ -146,8 +146,8 @@ namespace Tutorial.WindowsWpf
             System.Windows.Media.Matrix matrix = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
             double dScaleX = matrix.M11;
             double dScaleY = matrix.M22;
-            double top = (double)rect.top / dScaleY;
-            double left = (double)rect.left / dScaleX;
+            double top = rect.top / dScaleY;
+            double left = rect.left / dScaleX;
 
             wTutorial.Top = top;
             wTutorial.Left = left;
@@ -355,7 +355,6 @@ namespace Tutorial.WindowsWpf
                         td.dHeight = _tmpList[3];
                         td.dScaleX = _tmpList[4];
                         td.dScaleY = _tmpList[5];
-                        _tmpList = null;
                         ptr += 6 * 8; // double型変数分進める
                     }
                     int messageLength = Marshal.ReadInt32(ptr);
@@ -426,7 +425,6 @@ namespace Tutorial.WindowsWpf
                         Marshal.Copy(ptr, _tmpList, 0, 2);
                         tw.dLeft = _tmpList[0];
                         tw.dTop = _tmpList[1];
-                        _tmpList = null;
                         ptr += 2 * 8; // double型変数分進める
                     }
                     tw.uID = (uint)Marshal.ReadInt32(ptr);
@@ -436,7 +434,6 @@ namespace Tutorial.WindowsWpf
                         Marshal.Copy(ptr, _tmpList, 0, 2);
                         tw.dScaleX = _tmpList[0];
                         tw.dScaleY = _tmpList[1];
-                        _tmpList = null;
                         ptr += 2 * 8; // double型変数分進める
                     }
                     int messageLength = Marshal.ReadInt32(ptr);
@@ -466,7 +463,6 @@ namespace Tutorial.WindowsWpf
                         ti.dTop = _tmpList[1];
                         ti.dWidth = _tmpList[2];
                         ti.dHeight = _tmpList[3];
-                        _tmpList = null;
                         ptr += 4 * 8; // double型変数分進める
                     }
                     ti.uID = (uint)Marshal.ReadInt32(ptr);
@@ -476,7 +472,6 @@ namespace Tutorial.WindowsWpf
                         Marshal.Copy(ptr, _tmpList, 0, 2);
                         ti.dScaleX = _tmpList[0];
                         ti.dScaleY = _tmpList[1];
-                        _tmpList = null;
                         ptr += 2 * 8; // double型変数分進める
                     }
                     int messageLength = Marshal.ReadInt32(ptr);
@@ -499,12 +494,8 @@ namespace Tutorial.WindowsWpf
                 case (int)Command.Finished:
                 {
                     List<Item> itemList = MainWindow.taskList.itemList;
-                    int ret = 0;
-                    {
-                        ScriptFinished _scriptFinished = default(ScriptFinished);
-                        _scriptFinished = (ScriptFinished)Marshal.PtrToStructure(ct, typeof(ScriptFinished));
-                        ret = _scriptFinished.nRet;
-                    }
+                    ScriptFinished scriptFinished = (ScriptFinished)Marshal.PtrToStructure(ct, typeof(ScriptFinished));
+                    int ret = scriptFinished.nRet;
                     EndTutorial(ref itemList, ret);
                 }
                 break;
