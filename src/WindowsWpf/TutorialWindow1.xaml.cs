@@ -123,30 +123,30 @@ namespace Tutorial.WindowsWpf
                     // An arrow's size comes from its path bounds, not ActualWidth/ActualHeight, so
                     // the tip is not clipped; the bounds are in canvas coordinates already, so
                     // adding Canvas.Top counts the offset twice and leaves extra room.
-                    double dExtWidth = arrow.arrow.Data.Bounds.Height + arrow.arrow.Data.Bounds.Top + dTop;
-                    if (dExtWidth > dHeight)
+                    double dExtent = arrow.arrow.Data.Bounds.Height + arrow.arrow.Data.Bounds.Top + dTop;
+                    if (dExtent > dHeight)
                     {
-                        dHeight = dExtWidth;
+                        dHeight = dExtent;
                     }
-                    dExtWidth = arrow.arrow.Data.Bounds.Width + arrow.arrow.Data.Bounds.Left + dLeft;
-                    if (dExtWidth > dWidth)
+                    dExtent = arrow.arrow.Data.Bounds.Width + arrow.arrow.Data.Bounds.Left + dLeft;
+                    if (dExtent > dWidth)
                     {
-                        dWidth = dExtWidth;
+                        dWidth = dExtent;
                     }
                 }
                 else
                 {
                     // ActualWidth and ActualHeight are only known after layout, so an element
                     // added since the last layout pass counts as size zero here.
-                    double dExtWidth = fe.ActualHeight + dTop;
-                    if (dExtWidth > dHeight)
+                    double dExtent = fe.ActualHeight + dTop;
+                    if (dExtent > dHeight)
                     {
-                        dHeight = dExtWidth;
+                        dHeight = dExtent;
                     }
-                    dExtWidth = fe.ActualWidth + dLeft;
-                    if (dExtWidth > dWidth)
+                    dExtent = fe.ActualWidth + dLeft;
+                    if (dExtent > dWidth)
                     {
-                        dWidth = dExtWidth;
+                        dWidth = dExtent;
                     }
                 }
             }
