@@ -35,8 +35,8 @@ namespace Tutorial.WindowsWpf
             base.OnSourceInitialized(e);
             // The handle exists only from OnSourceInitialized on, which is why the taskbar icon is
             // hidden here and not in the constructor.
-            WindowInteropHelper i = new WindowInteropHelper(this);
-            WinApi.HideTaskbarIcon(i.Handle);
+            WindowInteropHelper wih = new WindowInteropHelper(this);
+            WinApi.HideTaskbarIcon(wih.Handle);
         }
 
         // =====================================================================
